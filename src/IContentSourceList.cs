@@ -1,0 +1,7 @@
+using System.ComponentModel;
+
+namespace web2book {
+	public interface IContentSourceList : IBindingList {
+	}
+
+}
