@@ -135,6 +135,7 @@ namespace web2book {
 			Graphics g = Graphics.FromImage(bmp);
 			Font f = new Font (FontFamily.GenericSansSerif, 7, FontStyle.Regular);
 			g.DrawString(num.ToString(), f, Brushes.Black, c*cellSize+1, r*cellSize+1);
+			f.Dispose();
 			g.Dispose();
 		}
 
@@ -289,8 +290,9 @@ namespace web2book {
 						sb.Append("</tr><tr>");
 					}
 				}
-				sb.Append("</tr></table>\r\n");
+				sb.Append("</tr>");
 			}
+			sb.Append("</table>\r\n");
 			bmp.Save(gridFile, System.Drawing.Imaging.ImageFormat.Gif);
 			bmp.Dispose();
 			return sb.ToString();
